@@ -1,0 +1,43 @@
+using System.IO;
+using Avalonia;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Markup.Xaml;
+using AqsatPlus.Desktop.Config;
+using AqsatPlus.Desktop.Features.Auth;
+using Serilog;
+
+namespace AqsatPlus.Desktop;
+
+public partial class App : Application
+{
+    public override void Initialize()
+    {
+        AvaloniaXamlLoader.Load(this);
+
+        // The file sink does not create the folder itself, so it must exist before the logger is
+        // built.
+        Directory.CreateDirectory(AppConfig.LogsPath);
+        // Files roll daily with the date added to the file name, only the newest 7 are kept, and
+        // each is capped at 1 GiB.
+        Log.Logger = new LoggerConfiguration()
+            .WriteTo.File(
+                Path.Combine(AppConfig.LogsPath, "aqsatplus-.log"),
+                rollingInterval: RollingInterval.Day,
+                outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}",
+                retainedFileCountLimit: 7,
+                fileSizeLimitBytes: 1_073_741_824)
+            .CreateLogger();
+
+        Log.Information("AqsatPlus Desktop started — Env: {Env}", AppConfig.CurrentEnvironment);
+    }
+
+    public override void OnFrameworkInitializationCompleted()
+    {
+        if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
+        {
+            // The update window opens first, before any feature window.
+            desktop.MainWindow = new UpdateGateView();
+        }
+        base.OnFrameworkInitializationCompleted();
+    }
+}
