@@ -1,8 +1,12 @@
 using System.IO;
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Controls;
+using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
 using AqsatPlus.Desktop.Config;
+using AqsatPlus.Desktop.Core.Error;
 using AqsatPlus.Desktop.Features.Auth;
 using Serilog;
 
@@ -33,6 +37,24 @@ public partial class App : Application
 
     public override void OnFrameworkInitializationCompleted()
     {
+        Dispatcher.UIThread.UnhandledException += (_, e) =>
+        {
+            ErrorHandler.Handle(e.Exception, "UI");
+            e.Handled = true;
+        };
+        TaskScheduler.UnobservedTaskException += (_, e) =>
+        {
+            ErrorHandler.HandleSilent(e.Exception, "Task");
+            e.SetObserved();
+        };
+        // Each top-level window that opens (dialogs have an owner) becomes the MainWindow, so
+        // ErrorHandler's dialog always has a live owner after the update window closes.
+        Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) =>
+        {
+            if (w.Owner is null && ApplicationLifetime is IClassicDesktopStyleApplicationLifetime d)
+                d.MainWindow = w;
+        });
+
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
             // The update window opens first, before any feature window.

@@ -1,6 +1,7 @@
 using System;
 using Avalonia;
 using Avalonia.ReactiveUI;
+using Velopack;
 
 namespace AqsatPlus.Desktop;
 
@@ -15,6 +16,8 @@ sealed class Program
     [STAThread]
     public static void Main(string[] args)
     {
+        // Velopack's install and update hooks run here, before anything else starts.
+        VelopackApp.Build().Run();
         // Returns only when the desktop lifetime ends, which by default is when the last window
         // closes.
         BuildAvaloniaApp()

@@ -10,12 +10,19 @@ public static class AppConfig
     /// Mutable, and every URL property reads it on each access; any value other than Dev or Prod
     /// makes those properties throw.
     /// </summary>
-    public static AppEnvironment CurrentEnvironment = AppEnvironment.Prod;
+    public static AppEnvironment CurrentEnvironment =
+        Environment.GetEnvironmentVariable("DEV_SERVER_URL") is null ? AppEnvironment.Prod : AppEnvironment.Dev;
+
+    /// <summary>
+    /// The Dev server's root; the DEV_SERVER_URL environment variable, read on each access,
+    /// replaces the LAN address.
+    /// </summary>
+    private static string DevServer => Environment.GetEnvironmentVariable("DEV_SERVER_URL") ?? "http://192.168.1.60:8004";
 
     // --- URLs ---
     public static string BaseUrl => CurrentEnvironment switch
     {
-        AppEnvironment.Dev  => "http://192.168.1.60:8004/api",
+        AppEnvironment.Dev  => $"{DevServer}/api",
         AppEnvironment.Prod => "https://app-server.example/api",
         _                   => throw new ArgumentOutOfRangeException()
     };
@@ -25,7 +32,7 @@ public static class AppConfig
     /// </summary>
     public static string DownloadUrl => CurrentEnvironment switch
     {
-        AppEnvironment.Dev  => "http://192.168.1.60:8004/download",
+        AppEnvironment.Dev  => $"{DevServer}/download",
         AppEnvironment.Prod => "https://app-server.example/download",
         _                   => throw new ArgumentOutOfRangeException()
     };
@@ -54,7 +61,7 @@ public static class AppConfig
     // --- Velopack ---
     public static string VelopackUpdateUrl => CurrentEnvironment switch
     {
-        AppEnvironment.Dev  => "http://192.168.1.60:8004/releases/desktop/",
+        AppEnvironment.Dev  => $"{DevServer}/releases/desktop/",
         AppEnvironment.Prod => "https://app-server.example/releases/desktop/",
         _                   => throw new ArgumentOutOfRangeException()
     };

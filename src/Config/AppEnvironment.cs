@@ -1,0 +1,7 @@
+namespace AqsatPlus.Desktop.Config;
+
+public enum AppEnvironment
+{
+    Dev,
+    Prod
+}
