@@ -8,6 +8,7 @@ using AqsatPlus.Desktop.Core.Network;
 using AqsatPlus.Desktop.Core.Storage;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
@@ -24,13 +25,24 @@ namespace Desktop.Tests;
 public static class TestApp
 {
     public static readonly List<Window> Opened = [];
+    public static readonly ClassicDesktopStyleApplicationLifetime Lifetime = new() { ShutdownMode = ShutdownMode.OnExplicitShutdown };
 
     public static AppBuilder BuildAvaloniaApp()
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory("desktop-tests").FullName);
         Stub.UseServer(Stub.Default.Url);
         Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => Opened.Add(w));
-        return AppBuilder.Configure<App>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+        return AppBuilder.Configure<HostedApp>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+    }
+}
+
+/// <summary>The program's App under a desktop lifetime that is never started, as App and ErrorHandler see it.</summary>
+public class HostedApp : App
+{
+    public override void RegisterServices()
+    {
+        ApplicationLifetime = TestApp.Lifetime;
+        base.RegisterServices();
     }
 }
 
