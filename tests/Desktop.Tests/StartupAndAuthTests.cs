@@ -58,15 +58,19 @@ public class StartupAndAuthTests
     public async Task Signup_OpensUserSelectionWithTrialMessage_AndShowsServerErrors()
     {
         UI.Reset();
-        var signup = new SignupView();
-        signup.Show();
         var email = $"shop{Guid.NewGuid():N}@example.com";
-        signup.Find<TextBox>("TenantNameField").Text = "محل الفجر";
-        signup.Find<TextBox>("OwnerNameField").Text = "سليم";
-        signup.Find<TextBox>("EmailField").Text = email;
-        signup.Find<TextBox>("PasswordField").Text = "secret123";
-        signup.Find<TextBox>("PasswordConfirmField").Text = "secret123";
-        signup.Find<Button>("SignupBtn").Press();
+        void SignUp(string shop)
+        {
+            var signup = new SignupView();
+            signup.Show();
+            signup.Find<TextBox>("TenantNameField").Text = shop;
+            signup.Find<TextBox>("OwnerNameField").Text = "سليم";
+            signup.Find<TextBox>("EmailField").Text = email;
+            signup.Find<TextBox>("PasswordField").Text = "secret123";
+            signup.Find<TextBox>("PasswordConfirmField").Text = "secret123";
+            signup.Find<Button>("SignupBtn").Press();
+        }
+        SignUp("محل الفجر");
 
         await UI.Until(() => TestApp.Opened.OfType<UserSelectionView>().Any());
         var selection = UI.Open<UserSelectionView>();
@@ -75,14 +79,7 @@ public class StartupAndAuthTests
         await UI.Until(() => selection.Texts().Contains("سليم"));
 
         // The same email again: the server refuses, the dialog shows its message.
-        var again = new SignupView();
-        again.Show();
-        again.Find<TextBox>("TenantNameField").Text = "محل آخر";
-        again.Find<TextBox>("OwnerNameField").Text = "سليم";
-        again.Find<TextBox>("EmailField").Text = email;
-        again.Find<TextBox>("PasswordField").Text = "secret123";
-        again.Find<TextBox>("PasswordConfirmField").Text = "secret123";
-        again.Find<Button>("SignupBtn").Press();
+        SignUp("محل آخر");
         await UI.Until(() => UI.IsOpen("حدث خطأ"));
         Assert.Contains("البريد الإلكتروني مستعمل من قبل", UI.Dialog("حدث خطأ").Texts());
     }
