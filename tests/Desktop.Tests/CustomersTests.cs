@@ -129,12 +129,14 @@ public class CustomersTests
     public async Task Contracts_OneOpensDetails_SeveralOpenTheList_NoneOpensNothing()
     {
         var (window, _, list) = await OpenList();
-        void Click(string name)
+        // A real left click on a row, through the headless window's input.
+        static void ClickOn(Window host, Control row)
         {
-            var row = Row(list, name);
-            window.MouseDown(row.TranslatePoint(new Point(8, 8), window)!.Value, MouseButton.Left);
-            window.MouseUp(row.TranslatePoint(new Point(8, 8), window)!.Value, MouseButton.Left);
+            var point = row.TranslatePoint(new Point(8, 8), host)!.Value;
+            host.MouseDown(point, MouseButton.Left);
+            host.MouseUp(point, MouseButton.Left);
         }
+        void Click(string name) => ClickOn(window, Row(list, name));
 
         Click("فاطمة الزهراء");
         await UI.Until(() => UI.IsOpen("تفاصيل العقد C-1001"));
@@ -149,8 +151,7 @@ public class CustomersTests
         var contracts = UI.Dialog("عقود كريم سعدي");
         Assert.Contains("C-1003", contracts.Texts());
         var first = contracts.GetLogicalDescendants().OfType<Border>().First(b => b.Texts().Contains("C-1002"));
-        first.RaiseEvent(new PointerPressedEventArgs(first, new Pointer(1, PointerType.Mouse, true), contracts, default, 0,
-            new PointerPointProperties(RawInputModifiers.LeftMouseButton, PointerUpdateKind.LeftButtonPressed), KeyModifiers.None));
+        ClickOn(contracts, first);
         await UI.Until(() => UI.IsOpen("تفاصيل العقد C-1002"));
         var auto = UI.Dialog("تفاصيل العقد C-1002").Texts().ToList();
         Assert.Contains("متأخر", auto);
