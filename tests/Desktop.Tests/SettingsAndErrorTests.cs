@@ -29,7 +29,7 @@ public class SettingsAndErrorTests
     }
 
     [AvaloniaFact]
-    public async Task Settings_LoadSignupValues_RefuseEmptyName_SaveAndReload_ShowTrialStatus()
+    public async Task Settings_LoadSignupValues_RefuseEmptyName_SaveAndReload_ShowTrialStatus_FailedLoadBlocksSave()
     {
         await SignInNewShop();
         var view = new SettingsView();
@@ -56,6 +56,14 @@ public class SettingsAndErrorTests
         UI.Host(reloaded);
         await UI.Until(() => reloaded.Find<TextBox>("ShopNameField").Text == "محل الربيع الجديد");
         Assert.Equal("خالد بن يوسف", reloaded.Find<TextBox>("OwnerNameField").Text);
+
+        SecureStorage.ClearToken();
+        var failed = new SettingsView();
+        UI.Host(failed);
+        var error = failed.Find<TextBlock>("ShopSettingsErrorText");
+        await UI.Until(() => error.IsVisible);
+        Assert.Equal("غير مصرح", error.Text);
+        Assert.False(failed.Find<Button>("SaveShopSettingsBtn").IsEnabled);
     }
 
     [AvaloniaFact]

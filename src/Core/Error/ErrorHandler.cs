@@ -20,7 +20,7 @@ public static class ErrorHandler
     /// <summary>
     /// While one report is in flight, further reports are dropped, not queued.
     /// </summary>
-    private static bool _isReporting;
+    private static int _isReporting;
 
     /// <summary>
     /// المعالج المركزي للأخطاء — يعرض نافذة خطأ + يسجل في Serilog
@@ -65,8 +65,7 @@ public static class ErrorHandler
 
     private static async Task ReportToServerAsync(Exception ex, string? context)
     {
-        if (_isReporting) return;
-        _isReporting = true;
+        if (Interlocked.CompareExchange(ref _isReporting, 1, 0) != 0) return;
 
         try
         {
@@ -98,7 +97,7 @@ public static class ErrorHandler
         }
         finally
         {
-            _isReporting = false;
+            Interlocked.Exchange(ref _isReporting, 0);
         }
     }
 }

@@ -78,8 +78,8 @@ public partial class SettingsView : UserControl
             await DoSaveShopSettings();
         };
 
-        // Fire-and-forget: any failure leaves the fields empty with no message. A null response
-        // also leaves them as they are.
+        // Fire-and-forget: a failure shows its message and keeps save disabled, so empty fields
+        // are never saved over the stored settings. A null response leaves the fields as they are.
         _ = LoadShopSettingsAsync();
     }
 
@@ -104,7 +104,12 @@ public partial class SettingsView : UserControl
             // display clamped, and a later save would send the clamped value.
             PostalDebitDayField.Value     = data.PostalDebitDay;
         }
-        catch { /* silent — fields stay empty */ }
+        catch (Exception ex)
+        {
+            ShopSettingsErrorText.Text = ExtractMessage(ex.Message);
+            ShopSettingsErrorText.IsVisible = true;
+            SaveShopSettingsBtn.IsEnabled = false;
+        }
     }
 
     private async System.Threading.Tasks.Task DoSaveShopSettings()
