@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
+using AqsatPlus.Desktop.Config;
 using AqsatPlus.Desktop.Core.Network;
 using AqsatPlus.Desktop.Data.Models;
 using AqsatPlus.Desktop.Global.Controls;
@@ -58,7 +59,7 @@ public static class ContractDetailsDialog
             Width = 640, Height = 600,
             WindowStartupLocation = WindowStartupLocation.CenterOwner,
             FlowDirection = FlowDirection.RightToLeft,
-            Background = new SolidColorBrush(Color.Parse("#F6F5FC")),
+            Background = new SolidColorBrush(AppColors.BackgroundLight),
             Content = new ScrollViewer { Content = panel }
         };
         await dialog.ShowDialog(owner);
@@ -67,7 +68,7 @@ public static class ContractDetailsDialog
     private static TextBlock Title(string text) => new()
     {
         Text = text, FontFamily = "Cairo", FontSize = 15, FontWeight = FontWeight.Bold,
-        Foreground = new SolidColorBrush(Color.Parse("#1E2233")), Margin = new Thickness(0, 8, 0, 0)
+        Foreground = new SolidColorBrush(AppColors.TextPrimary), Margin = new Thickness(0, 8, 0, 0)
     };
 
     /// <summary>One line of equal columns; a header line is grey, a value line bold.</summary>
@@ -81,7 +82,7 @@ public static class ContractDetailsDialog
             {
                 Text = cells[c], FontFamily = "Cairo", FontSize = header ? 11 : 13,
                 FontWeight = header ? FontWeight.Normal : FontWeight.Bold,
-                Foreground = new SolidColorBrush(Color.Parse(header ? "#6E7591" : "#1E2233"))
+                Foreground = new SolidColorBrush(header ? AppColors.TextSecondary : AppColors.TextPrimary)
             };
             Grid.SetColumn(text, c);
             grid.Children.Add(text);

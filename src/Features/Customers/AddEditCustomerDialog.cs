@@ -2,6 +2,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Layout;
 using Avalonia.Media;
+using AqsatPlus.Desktop.Config;
 using AqsatPlus.Desktop.Core.Network;
 using AqsatPlus.Desktop.Core.Utils;
 using AqsatPlus.Desktop.Data.Models;
@@ -47,11 +48,11 @@ public static class AddEditCustomerDialog
         var issueDate = new CalendarDatePicker { Name = "id_card_issue_date", SelectedDate = customer?.IdCardIssueDate, HorizontalAlignment = HorizontalAlignment.Stretch };
         form.Children.Add(Labelled("تاريخ الإصدار", issueDate));
 
-        var errorText = new TextBlock { FontFamily = "Cairo", FontSize = 12, Foreground = new SolidColorBrush(Color.Parse("#F13C5E")), IsVisible = false, TextWrapping = TextWrapping.Wrap };
+        var errorText = new TextBlock { FontFamily = "Cairo", FontSize = 12, Foreground = new SolidColorBrush(AppColors.Error), IsVisible = false, TextWrapping = TextWrapping.Wrap };
         var saveBtn = new Button
         {
             Content = "حفظ", FontFamily = "Cairo", FontWeight = FontWeight.Bold, Padding = new Thickness(18, 9),
-            CornerRadius = new CornerRadius(8), Background = new SolidColorBrush(Color.Parse("#5B4FE8")), Foreground = Brushes.White
+            CornerRadius = new CornerRadius(8), Background = new SolidColorBrush(AppColors.Primary), Foreground = Brushes.White
         };
         var cancelBtn = new Button { Content = "إلغاء", FontFamily = "Cairo", Padding = new Thickness(18, 9), CornerRadius = new CornerRadius(8) };
         var buttons = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
@@ -62,7 +63,7 @@ public static class AddEditCustomerDialog
         panel.Children.Add(new TextBlock
         {
             Text = customer is null ? "إضافة عميل جديد" : "تعديل العميل", FontFamily = "Cairo", FontSize = 18, FontWeight = FontWeight.Bold,
-            Foreground = new SolidColorBrush(Color.Parse("#1E2233"))
+            Foreground = new SolidColorBrush(AppColors.TextPrimary)
         });
         panel.Children.Add(form);
         panel.Children.Add(errorText);
@@ -74,7 +75,7 @@ public static class AddEditCustomerDialog
             Width = 580, Height = 640,
             WindowStartupLocation = WindowStartupLocation.CenterOwner,
             FlowDirection = FlowDirection.RightToLeft,
-            Background = new SolidColorBrush(Color.Parse("#F6F5FC")),
+            Background = new SolidColorBrush(AppColors.BackgroundLight),
             Content = new ScrollViewer { Content = panel }
         };
 
@@ -120,7 +121,7 @@ public static class AddEditCustomerDialog
     private static StackPanel Labelled(string label, Control input)
     {
         var stack = new StackPanel { Spacing = 4, Margin = new Thickness(0, 0, 12, 12) };
-        stack.Children.Add(new TextBlock { Text = label, FontFamily = "Cairo", FontSize = 12, Foreground = new SolidColorBrush(Color.Parse("#6E7591")) });
+        stack.Children.Add(new TextBlock { Text = label, FontFamily = "Cairo", FontSize = 12, Foreground = new SolidColorBrush(AppColors.TextSecondary) });
         stack.Children.Add(input);
         return stack;
     }

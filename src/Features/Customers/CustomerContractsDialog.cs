@@ -2,6 +2,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Media;
+using AqsatPlus.Desktop.Config;
 using AqsatPlus.Desktop.Data.Models;
 using AqsatPlus.Desktop.Features.Contracts;
 
@@ -20,7 +21,7 @@ public static class CustomerContractsDialog
             Width = 600, Height = 420,
             WindowStartupLocation = WindowStartupLocation.CenterOwner,
             FlowDirection = FlowDirection.RightToLeft,
-            Background = new SolidColorBrush(Color.Parse("#F6F5FC"))
+            Background = new SolidColorBrush(AppColors.BackgroundLight)
         };
         var panel = new StackPanel { Margin = new Thickness(24), Spacing = 8 };
         panel.Children.Add(new TextBlock
