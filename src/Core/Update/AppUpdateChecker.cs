@@ -1,6 +1,7 @@
 using System.Net.Http;
 using System.Reflection;
 using AqsatPlus.Desktop.Core.Network;
+using Newtonsoft.Json;
 
 namespace AqsatPlus.Desktop.Core.Update;
 
@@ -10,19 +11,19 @@ namespace AqsatPlus.Desktop.Core.Update;
 /// </summary>
 public class AppUpdateCheckResult
 {
-    [Newtonsoft.Json.JsonProperty("update_available")]
+    [JsonProperty("update_available")]
     public bool UpdateAvailable { get; set; }
 
-    [Newtonsoft.Json.JsonProperty("latest_version")]
+    [JsonProperty("latest_version")]
     public string? LatestVersion { get; set; }
 
-    [Newtonsoft.Json.JsonProperty("force_update")]
+    [JsonProperty("force_update")]
     public bool ForceUpdate { get; set; }
 
-    [Newtonsoft.Json.JsonProperty("changelog_ar")]
+    [JsonProperty("changelog_ar")]
     public string? ChangelogAr { get; set; }
 
-    [Newtonsoft.Json.JsonProperty("download_url")]
+    [JsonProperty("download_url")]
     public string? DownloadUrl { get; set; }
 }
 

@@ -6,6 +6,7 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Threading;
 using AqsatPlus.Desktop.Core.Network;
+using AqsatPlus.Desktop.Data.Models;
 using AqsatPlus.Desktop.Global.Controls;
 using Newtonsoft.Json;
 
@@ -13,7 +14,7 @@ namespace AqsatPlus.Desktop.Features.Customers;
 
 public partial class CustomersView : UserControl
 {
-    private List<Data.Models.CustomerItemModel> _customers = [];
+    private List<CustomerItemModel> _customers = [];
 
     public CustomersView()
     {
@@ -35,7 +36,7 @@ public partial class CustomersView : UserControl
         EmptyPanel.IsVisible = false;
         try
         {
-            var raw = await ApiClient.Instance.GetAsync<List<Data.Models.CustomerItemModel>>(ApiEndpoints.Customers);
+            var raw = await ApiClient.Instance.GetAsync<List<CustomerItemModel>>(ApiEndpoints.Customers);
             // A null response is treated as an empty list, so the view shows the empty state
             // instead of failing.
             _customers = raw ?? [];
@@ -53,11 +54,11 @@ public partial class CustomersView : UserControl
         }
     }
 
-    private List<Data.Models.CustomerItemModel> Filtered()
+    private List<CustomerItemModel> Filtered()
     {
         // Search ignores case and surrounding spaces. An empty or null box applies no text filter.
         var q = SearchBox.Text?.Trim().ToLower() ?? "";
-        IEnumerable<Data.Models.CustomerItemModel> result = _customers;
+        IEnumerable<CustomerItemModel> result = _customers;
 
         if (q.Length > 0)
             result = result.Where(c =>
@@ -79,7 +80,7 @@ public partial class CustomersView : UserControl
         return result.ToList();
     }
 
-    private void Render(List<Data.Models.CustomerItemModel> customers)
+    private void Render(List<CustomerItemModel> customers)
     {
         CustomersListPanel.Children.Clear();
         // The empty panel also appears when filters exclude every customer, even though its
@@ -91,7 +92,7 @@ public partial class CustomersView : UserControl
             CustomersListPanel.Children.Add(BuildRow(c));
     }
 
-    private Border BuildRow(Data.Models.CustomerItemModel customer)
+    private Border BuildRow(CustomerItemModel customer)
     {
         var grid = new Grid { ColumnDefinitions = new ColumnDefinitions("Auto,*,Auto,Auto") };
 
@@ -111,7 +112,7 @@ public partial class CustomersView : UserControl
         };
         Grid.SetColumn(avatar, 0);
 
-        var nameCol = new StackPanel { Spacing = 2, Margin = new Avalonia.Thickness(12, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center };
+        var nameCol = new StackPanel { Spacing = 2, Margin = new Thickness(12, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center };
         nameCol.Children.Add(new TextBlock { Text = customer.NameAr, FontFamily = "Cairo", FontWeight = FontWeight.Bold, FontSize = 13 });
         nameCol.Children.Add(new TextBlock
         {
@@ -126,9 +127,9 @@ public partial class CustomersView : UserControl
             Background = new SolidColorBrush(Color.Parse("#EEEBFF")),
             Foreground = new SolidColorBrush(Color.Parse("#5B4FE8")),
             FontFamily = "Cairo", FontSize = 11,
-            Padding = new Avalonia.Thickness(10, 5),
+            Padding = new Thickness(10, 5),
             CornerRadius = new CornerRadius(6),
-            Margin = new Avalonia.Thickness(6, 0),
+            Margin = new Thickness(6, 0),
         };
         // Marking the click handled stops it from bubbling up to the row border, so editing
         // doesn't also trigger the row's contract lookup.
@@ -141,7 +142,7 @@ public partial class CustomersView : UserControl
             Background = new SolidColorBrush(Color.Parse("#FFE8ED")),
             Foreground = new SolidColorBrush(Color.Parse("#F13C5E")),
             FontFamily = "Cairo", FontSize = 11,
-            Padding = new Avalonia.Thickness(10, 5),
+            Padding = new Thickness(10, 5),
             CornerRadius = new CornerRadius(6),
         };
         deleteBtn.Click += async (_, e) => { e.Handled = true; await DeleteCustomer(customer.Id, customer.NameAr); };
@@ -163,7 +164,7 @@ public partial class CustomersView : UserControl
         {
             Background = new SolidColorBrush(Color.Parse("#F7F6FD")),
             CornerRadius = new CornerRadius(8),
-            Padding = new Avalonia.Thickness(12, 10),
+            Padding = new Thickness(12, 10),
             Cursor = new Cursor(StandardCursorType.Hand),
             Child = wrapper
         };
@@ -179,14 +180,14 @@ public partial class CustomersView : UserControl
         return border;
     }
 
-    private Panel? BuildStatsRow(Data.Models.CustomerStatsModel? stats)
+    private Panel? BuildStatsRow(CustomerStatsModel? stats)
     {
         // With no stats or zero contracts, the row shows only the name line.
         if (stats is null || stats.ContractsCount == 0) return null;
 
         // The 52 left margin equals the 40 avatar width plus the 12 name margin, so the chips line
         // up under the name.
-        var wrap = new WrapPanel { Margin = new Avalonia.Thickness(52, 0, 0, 0) };
+        var wrap = new WrapPanel { Margin = new Thickness(52, 0, 0, 0) };
 
         static void Chip(string text, string color, bool filled, WrapPanel wrap)
         {
@@ -196,8 +197,8 @@ public partial class CustomersView : UserControl
                     ? new SolidColorBrush(Color.Parse(color))
                     : new SolidColorBrush(Color.Parse(color)) { Opacity = 0.12 },
                 CornerRadius = new CornerRadius(20),
-                Padding = new Avalonia.Thickness(10, 4),
-                Margin = new Avalonia.Thickness(0, 0, 6, 6),
+                Padding = new Thickness(10, 4),
+                Margin = new Thickness(0, 0, 6, 6),
                 Child = new TextBlock
                 {
                     Text = text, FontFamily = "Cairo", FontSize = 11, FontWeight = FontWeight.Bold,
@@ -230,7 +231,7 @@ public partial class CustomersView : UserControl
         return wrap;
     }
 
-    private async Task OnCustomerClicked(Data.Models.CustomerItemModel customer)
+    private async Task OnCustomerClicked(CustomerItemModel customer)
     {
         var win = TopLevel.GetTopLevel(this) as Window;
         // Clicking a customer without contracts does nothing. No request is sent.
@@ -238,7 +239,7 @@ public partial class CustomersView : UserControl
 
         try
         {
-            var contracts = await ApiClient.Instance.GetAsync<List<Data.Models.ContractItemModel>>(
+            var contracts = await ApiClient.Instance.GetAsync<List<ContractItemModel>>(
                 ApiEndpoints.ContractsByCustomer(customer.Id)) ?? [];
 
             // A single contract opens its details directly, and several open a picker. An empty
@@ -283,7 +284,7 @@ public partial class CustomersView : UserControl
         if (saved) await LoadAsync();
     }
 
-    private async Task DoEditCustomer(Data.Models.CustomerItemModel customer)
+    private async Task DoEditCustomer(CustomerItemModel customer)
     {
         var win = TopLevel.GetTopLevel(this) as Window;
         if (win is null) return;

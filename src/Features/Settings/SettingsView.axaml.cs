@@ -85,7 +85,7 @@ public partial class SettingsView : UserControl
 
     // ── Handlers ──────────────────────────────────────────────────────────────
 
-    private async System.Threading.Tasks.Task LoadShopSettingsAsync()
+    private async Task LoadShopSettingsAsync()
     {
         try
         {
@@ -112,7 +112,7 @@ public partial class SettingsView : UserControl
         }
     }
 
-    private async System.Threading.Tasks.Task DoSaveShopSettings()
+    private async Task DoSaveShopSettings()
     {
         ShopSettingsErrorText.IsVisible = false;
 
@@ -159,7 +159,7 @@ public partial class SettingsView : UserControl
         }
     }
 
-    private async System.Threading.Tasks.Task LoadAccountStatusAsync()
+    private async Task LoadAccountStatusAsync()
     {
         try
         {
@@ -190,7 +190,7 @@ public partial class SettingsView : UserControl
         }
     }
 
-    private async System.Threading.Tasks.Task DoChangeAccount()
+    private async Task DoChangeAccount()
     {
         var win = TopLevel.GetTopLevel(this) as Window;
         if (win is null) return;
