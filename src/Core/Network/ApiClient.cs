@@ -53,7 +53,7 @@ public class ApiClient
         try
         {
             string? m = JsonConvert.DeserializeObject<dynamic>(raw)?.message?.ToString();
-            return string.IsNullOrEmpty(m) ? raw : m!;
+            return string.IsNullOrEmpty(m) ? raw : m;
         }
         catch { return raw; }
     }

@@ -46,9 +46,8 @@ public static class AppUpdateChecker
     {
         try
         {
-            var result = await ApiClient.Instance.GetAsync<AppUpdateCheckResult>(
+            return await ApiClient.Instance.GetAsync<AppUpdateCheckResult>(
                 ApiEndpoints.CheckVersion(CurrentVersion));
-            return result;
         }
         catch (Exception)
         {

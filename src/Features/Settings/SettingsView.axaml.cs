@@ -218,7 +218,7 @@ public partial class SettingsView : UserControl
             // is returned when the body is not JSON or has no message.
             dynamic? parsed = JsonConvert.DeserializeObject<dynamic>(raw);
             string? msg = parsed?.message?.ToString();
-            return string.IsNullOrEmpty(msg) ? raw : msg!;
+            return string.IsNullOrEmpty(msg) ? raw : msg;
         }
         catch
         {
